@@ -76,6 +76,12 @@ namespace SpeedTouch_Speed_Monitor
 		static extern int SendMessage(IntPtr hWnd,uint Msg,ref Int16 wParam,ref Int32 lParam);
 		#endregion //DllImport for Win32 Functions
 
+		[STAThread]
+		static void Main()
+		{
+			Application.Run(new FormLog());
+		}
+
 		public FormLog()
 		{
 			//
