@@ -72,8 +72,8 @@ namespace SpeedTouch_Speed_Monitor
 		};
 
 		#region DllImport for Win32 Functions
-		[System.Runtime.InteropServices.DllImport("User32", EntryPoint="SendMessage", SetLastError=true)] 
-		static extern int SendMessage(IntPtr hWnd,uint Msg,ref Int16 wParam,ref Int32 lParam);
+		// Mono answers User32's SendMessage with a no-op: the stand-in runs WndProc instead.
+		static int SendMessage(IntPtr hWnd,uint Msg,ref Int16 wParam,ref Int32 lParam) { return User32.SendMessage(hWnd, Msg, ref wParam, ref lParam); }
 		#endregion //DllImport for Win32 Functions
 
 		[STAThread]
@@ -249,6 +249,8 @@ namespace SpeedTouch_Speed_Monitor
 
 		private void FormLog_Load(object sender, System.EventArgs e)
 		{
+			// Mono raises Load again when MsgShowLog recreates the handle: monitoring starts once.
+			this.Load -= new System.EventHandler(this.FormLog_Load);
 			form_display.Show();
 			ThreadStart thread_stat = new ThreadStart(form_start);
 			Thread thread = new Thread(thread_stat);

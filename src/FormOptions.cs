@@ -21,8 +21,8 @@ namespace SpeedTouch_Speed_Monitor
 		/// SendMessage blocks the caller until the window's own thread has handled the message.
 		/// That lets the worker thread show and hide the wait form without touching it directly.
 		/// </summary>
-		[DllImport("User32", SetLastError=true)]
-		static extern int SendMessage(IntPtr hWnd, uint Msg, ref short wParam, ref int lParam);
+		// Mono answers User32's SendMessage with a no-op: the stand-in runs WndProc instead.
+		static int SendMessage(IntPtr hWnd, uint Msg, ref short wParam, ref int lParam) { return User32.SendMessage(hWnd, Msg, ref wParam, ref lParam); }
 
 		private System.Windows.Forms.Button button_ok;
 		private System.Windows.Forms.Button button_cancel;

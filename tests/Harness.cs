@@ -1,0 +1,159 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using SpeedTouch_Speed_Monitor;
+
+/// <summary>
+/// Runs the program's forms on one UI thread, as Application.Run does, and starts the modem stand-in.
+/// </summary>
+public static class Harness
+{
+	public static readonly string options_file = Application.ExecutablePath + "options.xml";
+	private static Form host;
+
+	static Harness()
+	{
+		// The UI thread must not touch Harness' statics while this constructor runs.
+		ManualResetEvent ready = new ManualResetEvent(false);
+		Form form = null;
+		Thread thread = new Thread(delegate()
+		{
+			form = new Form();
+			IntPtr handle = form.Handle;
+			ready.Set();
+			Application.Run();
+		});
+		thread.SetApartmentState(ApartmentState.STA);
+		thread.IsBackground = true;
+		thread.Start();
+		ready.WaitOne();
+		host = form;
+	}
+
+	/// <summary> Runs f on the UI thread. </summary>
+	public static T ui<T>(Func<T> f)
+	{
+		return (T) host.Invoke(f);
+	}
+
+	public static void ui(MethodInvoker f)
+	{
+		host.Invoke(f);
+	}
+
+	/// <summary> Runs f on the thread of the control, as the user's click would. </summary>
+	public static void on(Control control, MethodInvoker f)
+	{
+		control.Invoke(f);
+	}
+
+	public static T field<T>(object obj, string name)
+	{
+		return (T) obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).GetValue(obj);
+	}
+
+	public static bool wait(Func<bool> condition, int seconds)
+	{
+		DateTime end = DateTime.Now.AddSeconds(seconds);
+		while (!condition())
+		{
+			if (DateTime.Now > end)
+				return false;
+			Thread.Sleep(100);
+		}
+		return true;
+	}
+
+	/// <summary> The first open form of type T, or null. </summary>
+	public static T open_form<T>() where T : Form
+	{
+		foreach (Form form in Application.OpenForms)
+			if (form is T && form.Visible)
+				return (T) form;
+		return null;
+	}
+
+	/// <summary> Writes the options file and the stored login, then starts the program's FormLog. </summary>
+	public static FormLog start(ModemProcess modem, string password, Action<ClassOptions> change)
+	{
+		File.Delete(options_file);
+		if (modem != null)
+		{
+			ClassOptions options = new ClassOptions();
+			options.speed_touch_ip = "127.0.0.1";
+			options.speed_touch_port = modem.port;
+			options.use_login_and_password = true;
+			options.interface_name = "Internet";
+			options.refresh_rate_in_sec = 1;
+			if (change != null)
+				change(options);
+			options.save(options_file);
+			FormLog.Login = "admin";
+			FormLog.Password = password;
+		}
+		return ui(delegate
+		{
+			FormLog log = new FormLog();
+			((Form) log).Show();
+			return log;
+		});
+	}
+
+	public static void close(FormLog log)
+	{
+		if (!log.IsDisposed)
+			ui(delegate { log.Close(); });
+	}
+
+	/// <summary> The rates that the graph window's title shows, or null. </summary>
+	public static float[] rates(FormLog log)
+	{
+		string[] words = log.form_display.Text.Split(' ');
+		if (words.Length != 6 || words[5] != "kbs")
+			return null;
+		string[] rates = words[4].Split('/');
+		return new float[] {float.Parse(rates[0]), float.Parse(rates[1])};
+	}
+
+	public static bool rates_come(FormLog log, float down, float up)
+	{
+		return wait(delegate
+		{
+			float[] r = rates(log);
+			return r != null && Math.Abs(r[0] - down) < down / 10 && Math.Abs(r[1] - up) < up / 10;
+		}, 20);
+	}
+}
+
+/// <summary> The modem stand-in, started on a free port with the README's user, password and rates. </summary>
+public class ModemProcess : IDisposable
+{
+	public int port;
+	private Process process;
+
+	public ModemProcess()
+	{
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		port = ((IPEndPoint) listener.LocalEndpoint).Port;
+		listener.Stop();
+		string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Modem.exe");
+		process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + port + " --user admin --password secret --down 120 --up 30") {UseShellExecute = false});
+		if (!Harness.wait(delegate
+		{
+			try { new TcpClient("127.0.0.1", port).Close(); return true; }
+			catch (SocketException) { return false; }
+		}, 20))
+			throw new Exception("The modem stand-in did not start: " + exe);
+	}
+
+	public void Dispose()
+	{
+		process.Kill();
+	}
+}
