@@ -114,9 +114,9 @@ public static class Harness
 	public static float[] rates(FormLog log)
 	{
 		string[] words = log.form_display.Text.Split(' ');
-		if (words.Length != 6 || words[5] != "kbs")
+		if (words.Length != 5 || words[4] != "kbs")
 			return null;
-		string[] rates = words[4].Split('/');
+		string[] rates = words[3].Split('/');
 		return new float[] {float.Parse(rates[0]), float.Parse(rates[1])};
 	}
 
