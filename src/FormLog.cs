@@ -122,6 +122,8 @@ namespace SpeedTouch_Speed_Monitor
 			obj_options = ClassOptions.load(exe_path + CONFIG_FILENAME);
 			menuItem_top_most.Checked= obj_options.display_topmost;
 			form_display = new FormDisplay(obj_options);
+			// Mono scales a form to its font when it is first shown; the saved size is restored as is.
+			form_display.AutoScaleMode = AutoScaleMode.None;
 			form_display.Location = new System.Drawing.Point(obj_options.display_x, obj_options.display_y);
 			form_display.Width = obj_options.display_width;
 			form_display.Height = obj_options.display_height;

@@ -69,45 +69,58 @@ public static class Harness
 		return true;
 	}
 
-	/// <summary> The first open form of type T, or null. </summary>
-	public static T open_form<T>() where T : Form
+	/// <summary> The first visible form of type T with that title (any when null), or null. </summary>
+	public static T open_form<T>(string title) where T : Form
 	{
 		foreach (Form form in Application.OpenForms)
-			if (form is T && form.Visible)
+			if (form is T && form.Visible && (title == null || form.Text == title))
 				return (T) form;
 		return null;
 	}
 
-	/// <summary> Writes the options file and the stored login, then starts the program's FormLog. </summary>
-	public static FormLog start(ModemProcess modem, string password, Action<ClassOptions> change)
+	/// <summary> Writes the options file to reach the modem, and the stored login. </summary>
+	public static void write_options(ModemProcess modem, string password, Action<ClassOptions> change)
 	{
-		File.Delete(options_file);
-		if (modem != null)
-		{
-			ClassOptions options = new ClassOptions();
-			options.speed_touch_ip = "127.0.0.1";
-			options.speed_touch_port = modem.port;
-			options.use_login_and_password = true;
-			options.interface_name = "Internet";
-			options.refresh_rate_in_sec = 1;
-			if (change != null)
-				change(options);
-			options.save(options_file);
-			FormLog.Login = "admin";
-			FormLog.Password = password;
-		}
-		return ui(delegate
-		{
-			FormLog log = new FormLog();
-			((Form) log).Show();
-			return log;
-		});
+		ClassOptions options = new ClassOptions();
+		options.speed_touch_ip = "127.0.0.1";
+		options.speed_touch_port = modem.port;
+		options.use_login_and_password = true;
+		options.interface_name = "Internet";
+		options.refresh_rate_in_sec = 1;
+		if (change != null)
+			change(options);
+		options.save(options_file);
+		FormLog.Login = "admin";
+		FormLog.Password = password;
 	}
 
-	public static void close(FormLog log)
+	/// <summary> Starts the program's FormLog on the UI thread, runs job with it, then closes it. </summary>
+	public static void with_program(Action<FormLog> job)
 	{
-		if (!log.IsDisposed)
-			ui(delegate { log.Close(); });
+		FormLog log = ui(delegate
+		{
+			FormLog started = new FormLog();
+			((Form) started).Show();
+			return started;
+		});
+		try
+		{
+			job(log);
+		}
+		finally
+		{
+			if (!log.IsDisposed)
+				ui(delegate { log.Close(); });
+		}
+	}
+
+	/// <summary> Opens the Options window from the tray menu. </summary>
+	public static FormOptions open_options(FormLog log)
+	{
+		FormOptions options = field<FormOptions>(log, "form_options");
+		ui(field<MenuItem>(log, "menuItem_options").PerformClick);
+		wait(() => options.Visible, 5);
+		return options;
 	}
 
 	/// <summary> The rates that the graph window's title shows, or null. </summary>
