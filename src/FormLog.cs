@@ -770,8 +770,13 @@ namespace SpeedTouch_Speed_Monitor
 				download_speed = ((rcv_bytes - last_rcv_bytes) / time_elapsed_in_sec) / 1024.0f;
 				upload_speed = ((sent_bytes - last_sent_bytes) / time_elapsed_in_sec) / 1024.0f;
 				form_display.UpdateValue(download_speed, upload_speed);
-				this.notifyIcon.Text = "Down:" + Math.Round(download_speed, 1) + " Up:" + Math.Round(upload_speed, 1);
-				update_notify_icon(download_speed, upload_speed);
+				// Mono's tray icon paints on the thread that changes it and frees its old picture then,
+				// so it changes on the UI thread only, where it is painted too.
+				BeginInvoke(new MethodInvoker(delegate
+				{
+					this.notifyIcon.Text = "Down:" + Math.Round(download_speed, 1) + " Up:" + Math.Round(upload_speed, 1);
+					update_notify_icon(download_speed, upload_speed);
+				}));
 			}
 			old_ticks = new_ticks;
 			last_rcv_bytes = rcv_bytes;

@@ -45,7 +45,7 @@ public class JobTests : IClassFixture<ModemProcess>
 		with_program(log =>
 		{
 			Assert.True(rates_come(log, 120, 30), log.form_display.Text);
-			Assert.StartsWith("Down:", field<NotifyIcon>(log, "notifyIcon").Text);
+			Assert.True(wait(() => field<NotifyIcon>(log, "notifyIcon").Text.StartsWith("Down:"), 5));
 		});
 	}
 
