@@ -266,8 +266,9 @@ namespace SpeedTouch_Speed_Monitor
 			// window opened instead of connecting.
 			if (!System.IO.File.Exists(exe_path + CONFIG_FILENAME))
 			{
-				FormModemType modem_dialog = new FormModemType();
-				FormModemType.ModemType modem_type = modem_dialog.GetModemType();
+				FormModemType.ModemType modem_type = FormModemType.ModemType.Other;
+				// As for FormBadUserPass in login(): the dialog runs on the UI thread under Mono.
+				this.Invoke(new MethodInvoker(delegate { modem_type = new FormModemType().GetModemType(); }));
 				// Launch the modem dialog
 				switch (modem_type)
 				{
@@ -629,12 +630,15 @@ namespace SpeedTouch_Speed_Monitor
 						// reconnects and starts over from the login prompt.
 						if (found_item_index_cmd == 0)
 						{
-							FormBadUserPass fbp = new FormBadUserPass();
 							string login, password;
+							bool new_login = false;
 
 							login = Login;
 							password = Password;
-							if (fbp.get_new_login_password(ref login, ref password))
+							// Mono paints a dialog of this thread beside the UI thread on one X connection,
+							// which can crash: the dialog runs on the UI thread.
+							this.Invoke(new MethodInvoker(delegate { new_login = new FormBadUserPass().get_new_login_password(ref login, ref password); }));
+							if (new_login)
 							{
 								Login = login;
 								Password = password;
