@@ -872,7 +872,9 @@ namespace SpeedTouch_Speed_Monitor
 		{
 			timer.Interval = obj_options.refresh_rate_in_sec * 1000;
 
-			if ((clt.RemoteIP != obj_options.speed_touch_ip) || (clt.RemotePort != obj_options.speed_touch_port) || (! clt.Connected))
+			// Also restarts when logged in with the monitoring stopped (timer off, no update running),
+			// as after Options' Update on a first run; a login or query under way is not cut.
+			if ((clt.RemoteIP != obj_options.speed_touch_ip) || (clt.RemotePort != obj_options.speed_touch_port) || (! clt.Connected) || (! timer.Enabled && evt_logged_in.WaitOne(0, false) && evt_update_unlock.WaitOne(0, false)))
 			{
 				//close connection, reset and reconnect
 				timer.Enabled = false;

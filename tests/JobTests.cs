@@ -98,6 +98,23 @@ public class JobTests : IClassFixture<ModemProcess>
 			ComboBox list = field<ComboBox>(options, "comboBox_interface");
 			Assert.Equal("Internet", list.Text);
 			Assert.Equal(new object[] {"Internet", "LocalNetwork", "loop"}, new ArrayList(list.Items).ToArray());
+			// The user points it at the modem, updates the interface list, and Ok starts the monitoring.
+			on(options, delegate
+			{
+				field<TextBox>(options, "textBox_ip").Text = "127.0.0.1";
+				field<TextBox>(options, "textBox_port").Text = modem.port.ToString();
+				options.checkBox_login_pass.Checked = true;
+				options.textBox_log.Text = "admin";
+				options.textBox_pass.Text = "secret";
+				field<Button>(options, "button_interface_update").PerformClick();
+			});
+			Assert.True(wait(() => list.Items.Count == 3 && (string) list.Items[0] == "loop" && options.Enabled, 20));
+			on(options, delegate
+			{
+				list.Text = "Internet";
+				field<Button>(options, "button_ok").PerformClick();
+			});
+			Assert.True(rates_come(log, 120, 30), log.form_display.Text);
 		});
 	}
 
