@@ -74,6 +74,8 @@ namespace SpeedTouch_Speed_Monitor
 		#region DllImport for Win32 Functions
 		// Mono answers User32's SendMessage with a no-op: the stand-in runs WndProc instead.
 		static int SendMessage(IntPtr hWnd,uint Msg,ref Int16 wParam,ref Int32 lParam) { return User32.SendMessage(hWnd, Msg, ref wParam, ref lParam); }
+		// Mono has no User32's DestroyIcon: the stand-in frees the icon that Bitmap.GetHicon made.
+		static bool DestroyIcon(IntPtr hIcon) { return User32.DestroyIcon(hIcon); }
 		#endregion //DllImport for Win32 Functions
 
 		[STAThread]
@@ -850,7 +852,14 @@ namespace SpeedTouch_Speed_Monitor
 				graph.FillRectangle(form_display.plot_info_list_up.GraphBrush, 
 					x_upload, notifyIcon.Icon.Height - upload_speed_img_height, 
 					width, upload_speed_img_height);
+				System.Drawing.Icon previous_icon = notifyIcon.Icon;
 				notifyIcon.Icon = Icon.FromHandle(bitmap.GetHicon());
+				// The icon drawn at the previous update is released; the original one is drawn on again.
+				if (previous_icon != original_notify_icon)
+				{
+					DestroyIcon(previous_icon.Handle);
+					previous_icon.Dispose();
+				}
 				graph.Dispose();
 				bitmap.Dispose();
 			}
@@ -897,15 +906,21 @@ namespace SpeedTouch_Speed_Monitor
 			bool previous_timer_state = timer.Enabled;			
 			timer.Enabled = false;
 
+			// A failed fetch gives the timer back its state, so the monitoring goes on (update()
+			// reconnects when the session is closed).
 			if ((clt.RemoteIP != obj_options.speed_touch_ip) || (clt.RemotePort != obj_options.speed_touch_port) || (! clt.Connected))
 			{
 				if (! connect())
+				{
+					timer.Enabled = previous_timer_state;
 					return null;
+				}
 				if (! login())
 				{
 					clt.close();
 					evt_socket_close.Set();
 					evt_logged_in.Reset();
+					timer.Enabled = previous_timer_state;
 					return null;
 				}
 			}
@@ -915,7 +930,10 @@ namespace SpeedTouch_Speed_Monitor
 			// Waits for the logged-in state even when already connected, so a login in progress on
 			// another thread is finished first.
 			if (System.Threading.WaitHandle.WaitAny(wait_list_any_event) != 0)
+			{
+				timer.Enabled = previous_timer_state;
 				return null;
+			}
 
 			int index;
 			FormLog.WaitForStringResult wait_res;
@@ -936,6 +954,7 @@ namespace SpeedTouch_Speed_Monitor
 				}
 				this.show_wait_for_string_error_message(wait_res, obj_options.prompt_cmd);
 				Show();
+				timer.Enabled = previous_timer_state;
 				return null;
 			}
 

@@ -788,6 +788,13 @@ namespace SpeedTouch_Speed_Monitor
 
 		private bool save_options()
 		{
+			// The speeds are validated before any option is written, so a refused Ok leaves the
+			// options as they were for Cancel. A false result leaves the dialog open because
+			// button_ok_Click returns early.
+			if(!CCheck_user_interface_inputs.check_uint(textBox_graph_connection_speed_down.Text))
+				return false;
+			if(!CCheck_user_interface_inputs.check_uint(textBox_graph_connection_speed_up.Text))
+				return false;
 			if(!save_connection_options()) return false;
 			options.interface_name=comboBox_interface.Text;
 			// The fetched list is copied into options so it is restored the next time load_options
@@ -812,13 +819,7 @@ namespace SpeedTouch_Speed_Monitor
 			// order.
 			options.graph_type=(CSimpleChart.GRAPH_TYPE)comboBox_graph_type.SelectedIndex;
 			options.show_grid=checkBox_graph_show_grid.Checked;
-			// The text is validated before conversion. A false result leaves the dialog open
-			// because button_ok_Click returns early.
-			if(!CCheck_user_interface_inputs.check_uint(textBox_graph_connection_speed_down.Text))
-				return false;
 			options.connection_max_speed_down_in_kbs=Convert.ToInt32(textBox_graph_connection_speed_down.Text);
-			if(!CCheck_user_interface_inputs.check_uint(textBox_graph_connection_speed_up.Text))
-				return false;
 			options.connection_max_speed_up_in_kbs=Convert.ToInt32(textBox_graph_connection_speed_up.Text);
 			options.transparent_background=checkBox_graph_background_transparent.Checked;
 			return true;
@@ -827,11 +828,11 @@ namespace SpeedTouch_Speed_Monitor
 		private bool save_connection_options() // check modem connections options
 		{
 			// check ip port
-			options.speed_touch_ip=textBox_ip.Text;
-			// The text is validated before Convert.ToInt32, so non-numeric input returns false
-			// instead of throwing.
+			// The text is validated before Convert.ToInt32 and before the address is written, so
+			// non-numeric input returns false instead of throwing and leaves the options as they were.
 			if(!CCheck_user_interface_inputs.check_ushort(textBox_port.Text))
 				return false;
+			options.speed_touch_ip=textBox_ip.Text;
 			options.speed_touch_port=Convert.ToInt32(textBox_port.Text);
 			options.use_login_and_password=checkBox_login_pass.Checked;
 			// check login pass
@@ -895,8 +896,12 @@ namespace SpeedTouch_Speed_Monitor
 			SendMessage(this.Handle, MsgHideWait, ref wParam, ref lParam);
 			// Null means the fetch failed. The existing interface list is kept as it was.
 			if(interfaces==null)  return;
-			comboBox_interface.Items.Clear();
-			comboBox_interface.Items.AddRange(interfaces);
+			// The list is changed on the UI thread, which owns the combo box.
+			this.Invoke(new MethodInvoker(delegate
+			{
+				comboBox_interface.Items.Clear();
+				comboBox_interface.Items.AddRange(interfaces);
+			}));
 		}
 
 		private void get_color(PictureBox p)

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using SpeedTouch_Speed_Monitor;
@@ -55,6 +56,19 @@ public static class Harness
 	public static T field<T>(object obj, string name)
 	{
 		return (T) obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).GetValue(obj);
+	}
+
+	[DllImport("libc")]
+	private static extern MallocInfo mallinfo2();
+	private struct MallocInfo { public UIntPtr arena, ordblks, smblks, hblks, hblkhd, usmblks, fsmblks, uordblks, fordblks, keepcost; }
+
+	/// <summary> The bytes that native code holds from malloc once the collectable objects are gone. </summary>
+	public static long native_memory()
+	{
+		GC.Collect();
+		GC.WaitForPendingFinalizers();
+		MallocInfo info = mallinfo2();
+		return (long) info.uordblks + (long) info.hblkhd;
 	}
 
 	public static bool wait(Func<bool> condition, int seconds)

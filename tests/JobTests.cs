@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using SpeedTouch_Speed_Monitor;
@@ -46,6 +47,14 @@ public class JobTests : IClassFixture<ModemProcess>
 		{
 			Assert.True(rates_come(log, 120, 30), log.form_display.Text);
 			Assert.True(wait(() => field<NotifyIcon>(log, "notifyIcon").Text.StartsWith("Down:"), 5));
+			// Each refresh draws a new tray icon; the ones before it are released, so memory stays.
+			MethodInfo update_notify_icon = typeof(FormLog).GetMethod("update_notify_icon", BindingFlags.NonPublic | BindingFlags.Instance);
+			MethodInvoker refresh = delegate { for (int i = 0; i < 3000; i++) update_notify_icon.Invoke(log, new object[] {60f, 15f}); };
+			ui(refresh);
+			long before = native_memory();
+			ui(refresh);
+			long growth = native_memory() - before;
+			Assert.True(growth < 1 << 20, growth.ToString());
 		});
 	}
 
@@ -77,9 +86,12 @@ public class JobTests : IClassFixture<ModemProcess>
 			Assert.True(rates_come(log, 120, 30));
 			FormOptions options = open_options(log);
 			ComboBox list = field<ComboBox>(options, "comboBox_interface");
+			bool changed_off_ui_thread = false;
+			ui(delegate { list.Invalidated += delegate { changed_off_ui_thread |= list.InvokeRequired; }; });
 			ui(delegate { field<Button>(options, "button_interface_update").PerformClick(); });
 			Assert.True(wait(() => list.Items.Count == 3 && options.Enabled, 20));
 			Assert.Equal(new object[] {"loop", "Internet", "LocalNetwork"}, new ArrayList(list.Items).ToArray());
+			Assert.False(changed_off_ui_thread);
 		});
 	}
 
