@@ -100,7 +100,7 @@ namespace SpeedTouch_Speed_Monitor
 			evt_logged_in = new ManualResetEvent(false);
 			evt_form_close = new ManualResetEvent(false);
 			evt_socket_close = new ManualResetEvent(false);
-			evt_data_arrival_parsed = new AutoResetEvent(false);;
+			evt_data_arrival_parsed = new AutoResetEvent(false);
 			evt_connected = new AutoResetEvent(false);
 			// Starts signalled so retreive_interfaces does not block before the first update;
 			// update() resets it while a query is in flight and sets it again on every exit except
@@ -844,7 +844,7 @@ namespace SpeedTouch_Speed_Monitor
 				float x_upload = (13 * notifyIcon.Icon.Height) / 16;
 				float width = (3 * notifyIcon.Icon.Height) / 16;
 				//get a bitmap version of the icon
-				System.Drawing.Bitmap bitmap = (System.Drawing.Bitmap) this.original_notify_icon.ToBitmap();
+				System.Drawing.Bitmap bitmap = this.original_notify_icon.ToBitmap();
 				System.Drawing.Graphics graph = System.Drawing.Graphics.FromImage(bitmap);
 				graph.FillRectangle(form_display.plot_info_list_down.GraphBrush, 
 					x_download, notifyIcon.Icon.Height - download_speed_img_height, 

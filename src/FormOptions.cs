@@ -763,7 +763,7 @@ namespace SpeedTouch_Speed_Monitor
 			comboBox_interface.Items.AddRange(options.available_interfaces);
 			textBox_prompt.Text=options.prompt_cmd;
 			//Graph options
-			numericUpDown_graph_refresh_rate.Value=(decimal)options.refresh_rate_in_sec;
+			numericUpDown_graph_refresh_rate.Value=options.refresh_rate_in_sec;
 			// The stored opacity is inverted into a transparency percent, e.g. opacity 0.75 gives
 			// 100-75 = 25.
 			trackBar_form_display_transparency.Value=100-(int)(options.opacity*100);
@@ -773,7 +773,7 @@ namespace SpeedTouch_Speed_Monitor
 			pictureBox_graph_grid_color.BackColor=Color.FromArgb(options.grid_color);
 			pictureBox_graph_upload_color.BackColor=Color.FromArgb(options.upload_color);
 			pictureBox_graph_text_color.BackColor=Color.FromArgb(options.text_color);
-			numericUpDown_graph_number_ticks.Value=(decimal)options.number_of_ticks;
+			numericUpDown_graph_number_ticks.Value=options.number_of_ticks;
 			// The stored enum value is used as an index into the combo items (BARS, LINES, FILLED
 			// LINES), so their order must match the enum.
 			comboBox_graph_type.SelectedIndex=(int)options.graph_type;
@@ -870,7 +870,7 @@ namespace SpeedTouch_Speed_Monitor
 					form_wait.Hide();
 					return;
 				}
-				case (int)WM_QUERYENDSESSION:
+				case WM_QUERYENDSESSION:
 				{
 					// The session-end query sets force_close and then falls through to base
 					// processing, so the dialog does not block logoff.
