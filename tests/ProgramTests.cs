@@ -11,11 +11,11 @@ using easy_socket.tcp;
 using Xunit;
 using static Harness;
 
-public class JobTests : IClassFixture<ModemProcess>
+public class ProgramTests : IClassFixture<ModemProcess>
 {
 	private ModemProcess modem;
 
-	public JobTests(ModemProcess modem)
+	public ProgramTests(ModemProcess modem)
 	{
 		this.modem = modem;
 	}
