@@ -17,22 +17,41 @@ public static class Harness
 	public static readonly string options_file = Application.ExecutablePath + "options.xml";
 	private static Form host;
 
+	[DllImport("libX11.so.6")]
+	private static extern IntPtr XOpenDisplay(IntPtr name);
+
 	static Harness()
 	{
+		// Xvfb resets when its last client leaves, and System.Drawing's start opens and closes a display
+		// connection of its own: the UI thread's first form, made during that reset, finds no display. One
+		// connection held for the whole run keeps the display from resetting.
+		wait(() => XOpenDisplay(IntPtr.Zero) != IntPtr.Zero, 20);
 		// The UI thread must not touch Harness' statics while this constructor runs.
 		ManualResetEvent ready = new ManualResetEvent(false);
 		Form form = null;
+		Exception error = null;
 		Thread thread = new Thread(delegate()
 		{
-			form = new Form();
-			IntPtr handle = form.Handle;
+			try
+			{
+				form = new Form();
+				IntPtr handle = form.Handle;
+			}
+			catch (Exception e)
+			{
+				error = e;
+			}
 			ready.Set();
-			Application.Run();
+			if (error == null)
+				Application.Run();
 		});
 		thread.SetApartmentState(ApartmentState.STA);
 		thread.IsBackground = true;
 		thread.Start();
 		ready.WaitOne();
+		// A UI thread that died would leave every test waiting on it: the run fails instead.
+		if (error != null)
+			throw new Exception("The UI thread could not start", error);
 		host = form;
 	}
 
@@ -86,10 +105,14 @@ public static class Harness
 	/// <summary> The first visible form of type T with that title (any when null), or null. </summary>
 	public static T open_form<T>(string title) where T : Form
 	{
-		foreach (Form form in Application.OpenForms)
-			if (form is T && form.Visible && (title == null || form.Text == title))
-				return (T) form;
-		return null;
+		// Read on the UI thread, which opens and closes the forms.
+		return ui<T>(delegate
+		{
+			foreach (Form form in Application.OpenForms)
+				if (form is T && form.Visible && (title == null || form.Text == title))
+					return (T) form;
+			return null;
+		});
 	}
 
 	/// <summary> Writes the options file to reach the modem, and the stored login. </summary>

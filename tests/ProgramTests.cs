@@ -89,7 +89,7 @@ public class ProgramTests : IClassFixture<ModemProcess>
 			bool changed_off_ui_thread = false;
 			ui(delegate { list.Invalidated += delegate { changed_off_ui_thread |= list.InvokeRequired; }; });
 			ui(delegate { field<Button>(options, "button_interface_update").PerformClick(); });
-			Assert.True(wait(() => list.Items.Count == 3 && options.Enabled, 20));
+			Assert.True(wait(() => ui(() => list.Items.Count == 3 && options.Enabled), 20));
 			Assert.Equal(new object[] {"loop", "Internet", "LocalNetwork"}, new ArrayList(list.Items).ToArray());
 			Assert.False(changed_off_ui_thread);
 		});
@@ -105,7 +105,7 @@ public class ProgramTests : IClassFixture<ModemProcess>
 			Assert.True(wait(() => (dialog = open_form<FormModemType>(null)) != null, 10));
 			on(dialog, field<Button>(dialog, "button_speedtouch530").PerformClick);
 			FormOptions options = field<FormOptions>(log, "form_options");
-			Assert.True(wait(() => options.Visible, 10));
+			Assert.True(wait(() => ui(() => options.Visible), 10));
 			Assert.Equal("192.168.1.254", field<TextBox>(options, "textBox_ip").Text);
 			ComboBox list = field<ComboBox>(options, "comboBox_interface");
 			Assert.Equal("Internet", list.Text);
@@ -120,7 +120,7 @@ public class ProgramTests : IClassFixture<ModemProcess>
 				options.textBox_pass.Text = "secret";
 				field<Button>(options, "button_interface_update").PerformClick();
 			});
-			Assert.True(wait(() => list.Items.Count == 3 && (string) list.Items[0] == "loop" && options.Enabled, 20));
+			Assert.True(wait(() => ui(() => list.Items.Count == 3 && (string) list.Items[0] == "loop" && options.Enabled), 20));
 			on(options, delegate
 			{
 				list.Text = "Internet";
