@@ -163,7 +163,8 @@ public static class Harness
 	/// <summary> The rates that the graph window's title shows, or null. </summary>
 	public static float[] rates(FormLog log)
 	{
-		string[] words = log.form_display.Text.Split(' ');
+		// Read on the UI thread, which sets the title on each refresh.
+		string[] words = ui(() => log.form_display.Text).Split(' ');
 		if (words.Length != 5 || words[4] != "kbs")
 			return null;
 		string[] rates = words[3].Split('/');
