@@ -163,7 +163,7 @@ public static class Harness
 	/// <summary> The rates that the graph window's title shows, or null. </summary>
 	public static float[] rates(FormLog log)
 	{
-		// Read on the UI thread, which sets the title on each refresh.
+		// Read on the UI thread, as open_form reads the forms; update() sets it from a worker thread.
 		string[] words = ui(() => log.form_display.Text).Split(' ');
 		if (words.Length != 5 || words[4] != "kbs")
 			return null;
